@@ -1,0 +1,21 @@
+using ParserIO.Core;
+using ParserIO.DAO;
+using System;
+
+namespace ParserIO.Console
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            // Fixed sample input, parsed once per run.
+            string currencySymbol = "+M150AR1588RT2E";
+
+            Core.Functions fnc = new Core.Functions();
+            InformationSet information = new InformationSet();
+            // The InformationSet created above is discarded here; the result is never printed or
+            // stored.
+            information = fnc.GetFullInformationSet(currencySymbol);
+        }
+    }
+}
