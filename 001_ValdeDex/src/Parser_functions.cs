@@ -1192,7 +1192,7 @@ namespace ValdeDex
                     else if (str == "15")
                     {
                         rtn += ".15";
-                        if (le >= 24)
+                        if (le >= 26)
                         {
                             str = code.Substring(24, 2);
                             if (str == "10")
@@ -1218,23 +1218,23 @@ namespace ValdeDex
                             else if (str == "30")
                             {
                                 rtn += ".30";
-                            }
 
-                            // The "10" after AI 30 is looked for at 28 and then at 30, the same
-                            // two positions Lot reads from.
-                            if (le >= 30)
-                            {
-                                str = code.Substring(28, 2);
-                                if (str == "10")
+                                // The "10" after AI 30 is looked for at 28 and then at 30, the same
+                                // two positions Lot reads from.
+                                if (le >= 30)
                                 {
-                                    rtn += ".10";
-                                }
-                                else if (le >= 32)
-                                {
-                                    str = code.Substring(30, 2);
+                                    str = code.Substring(28, 2);
                                     if (str == "10")
                                     {
                                         rtn += ".10";
+                                    }
+                                    else if (le >= 32)
+                                    {
+                                        str = code.Substring(30, 2);
+                                        if (str == "10")
+                                        {
+                                            rtn += ".10";
+                                        }
                                     }
                                 }
                             }
