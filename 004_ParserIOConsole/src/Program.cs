@@ -13,9 +13,10 @@ namespace ParserIO.Console
 
             Core.Functions fnc = new Core.Functions();
             InformationSet information = new InformationSet();
-            // The InformationSet created above is discarded here; the result is never printed or
-            // stored.
+            // The InformationSet created above is replaced here by the result, printed one value a line.
             information = fnc.GetFullInformationSet(currencySymbol);
+            foreach (var p in typeof(InformationSet).GetProperties())
+                System.Console.WriteLine(p.Name + ": " + p.GetValue(information));
         }
     }
 }
