@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="IxveVio_Echanges.IxveVio_Echanges" %>

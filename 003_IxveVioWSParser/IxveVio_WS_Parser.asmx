@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="IxveVio_WS_Parser.IxveVio_WS_Parser" %>
