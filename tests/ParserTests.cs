@@ -74,6 +74,7 @@ namespace Tests
         [InlineData("0103400930000121", "NaS")]       // clé GS1 fausse
         [InlineData("01034009300001201", "NaS")]      // 17 caractères
         [InlineData("010340093000012099X", "NaS")]    // AI inconnu après le GTIN
+        [InlineData("9312345678907", "EAN 13")]       // EAN 13 commençant par 93
         [InlineData("1012LOT", "GS1-128")]
         [InlineData("1719053110LOT12", "GS1-128")]
         [InlineData("(01)03400930000120(10)LOT12", "GS1-128")]

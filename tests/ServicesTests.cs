@@ -105,6 +105,7 @@ namespace Tests
         [InlineData("DateDerCde1", "20261332", "DateDerCde1 n'est pas une date valide")]
         [InlineData("TimeStampEdt", "20261215246000", "TimeStampEdt n'est pas une date-heure valide")]
         [InlineData("CodCliEdt", "CLI/01", "CodCliEdt contient des caractères non autorisés")]
+        [InlineData("ArtLib1", "Article|1", "contient le séparateur | ou un saut de ligne")]
         public void ArtInt_answers_minus_three_on_a_bad_value(string name, string value, string message)
         {
             Deploy();

@@ -994,9 +994,9 @@ namespace ValdeDex
         }
 
         /// <summary>
-        /// Returns "EAN 13", "GS1-128", "HIBC" or "NaS". The tests run in order and each match
-        /// overwrites rtn, so the last matching test decides. A leading '+' therefore always gives
-        /// HIBC.
+        /// Returns "EAN 13", "GS1-128", "HIBC" or "NaS". A valid EAN 13 is returned at once. The
+        /// other tests run in order and each match overwrites rtn, so the last matching test
+        /// decides. A leading '+' therefore always gives HIBC.
         /// </summary>
         public string Type(string code)
         {
@@ -1019,6 +1019,7 @@ namespace ValdeDex
                 if (numeralsOnly && CheckEan13Key(code))
                 {
                     rtn = "EAN 13";
+                    return rtn;
                 }
             }
 

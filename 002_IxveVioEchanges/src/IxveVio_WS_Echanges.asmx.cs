@@ -89,7 +89,7 @@ namespace IxveVio_Echanges
         )		// Retourne 0 si ok, -1 si erreur inattendue, -2 si paramètre obligatoire manquant, -3 si numérique invalide, -4 si erreur interne, -5 si erreur d'enregistrement FIchier
         {
             // Stays 0 only if no check fails. Codes: -1 unexpected, -2 missing required field, -3
-            // bad number, date or file name, -4 path or existing file, -5 write failure.
+            // bad number, date, file name or separator, -4 path or existing file, -5 write failure.
             int retour = 0;
             bool ok = true;
 
@@ -511,12 +511,27 @@ namespace IxveVio_Echanges
                     + "|" + EdtTxt
                     ;
 
+                    // A value holding the separator or a line break would shift the columns or
+                    // start another line, so the call is refused as bad input (-3).
+                    if (sLignedetail.Split('|').Length != 46 || sLignedetail.IndexOfAny(new char[] { '\r', '\n' }) >= 0)
+                    {
+                        retour = -3;
+                        ok = false;
+                        if (Erreurs.Length > 0) Erreurs += CR;
+                        Erreurs += "Un paramètre contient le séparateur | ou un saut de ligne";
+                    }
+                }
+
+                if (ok)
+                {
                     try
                     {
-                        // AppendAllText creates the file. The line ends with the server newline,
-                        // so each file holds one line. Any I/O failure is returned as -5 with the
-                        // exception message.
-                        File.AppendAllText(nomfichiercomplet, sLignedetail + CR);
+                        // CreateNew creates the file and fails if a call within the same second
+                        // has just made it. The line ends with the server newline, so each file
+                        // holds one line. Any I/O failure is returned as -5 with the exception
+                        // message.
+                        using (StreamWriter sw = new StreamWriter(new FileStream(nomfichiercomplet, FileMode.CreateNew)))
+                            sw.Write(sLignedetail + CR);
                     }
                     catch (Exception e)
                     {
