@@ -7,9 +7,9 @@
 set -e
 cd "$(dirname "$0")"
 root=$(pwd)
-dotnet build 002_IxveVioEchanges && dotnet build 003_IxveVioWSParser
+dotnet build IxveVio_Echanges && dotnet build IxveVio_WS_Parser
 mkdir -p run/nginx 'run/C:\Dev_Hdr\Hdr_Sweb\Txt\'
-cp 002_IxveVioEchanges/bin/IxveVio_WS_Echanges.dll 'run/C:\Dev_Hdr\Hdr_Sweb\Bin\IxveVio_WS_Echanges.dll'
+cp IxveVio_Echanges/bin/IxveVio_WS_Echanges.dll 'run/C:\Dev_Hdr\Hdr_Sweb\Bin\IxveVio_WS_Echanges.dll'
 cat > run/nginx/nginx.conf <<CONF
 daemon off;
 pid nginx/nginx.pid;
@@ -32,6 +32,6 @@ http {
 CONF
 cd run
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
-fastcgi-mono-server4 /applications=/parser:"$root/003_IxveVioWSParser",/echanges:"$root/002_IxveVioEchanges" /socket=tcp:127.0.0.1:9000 &
+fastcgi-mono-server4 /applications=/parser:"$root/IxveVio_WS_Parser",/echanges:"$root/IxveVio_Echanges" /socket=tcp:127.0.0.1:9000 &
 nginx -p "$root/run/" -c nginx/nginx.conf &
 wait -n
