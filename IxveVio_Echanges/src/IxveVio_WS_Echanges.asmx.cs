@@ -430,10 +430,10 @@ namespace IxveVio_Echanges
                     // Reached only when a target folder exists and no earlier check failed.
                     DateTime myDateTime = DateTime.Now;
                     // Uses the server's local clock, not TimeStampEdt or TimeStampCIO.
-                    string sqlFormattedDate = myDateTime.ToString("yyyyMMddHHmmss");
+                    string horodatage = myDateTime.ToString("yyyyMMddHHmmss");
                     // Example: CodCliEdt "ABC" gives "ABC_ARTINT_" followed by 14 digits and
                     // ".txt".
-                    nomfichierTexte = CodCliEdt.Trim() + "_ARTINT_" + sqlFormattedDate + ".txt";
+                    nomfichierTexte = CodCliEdt.Trim() + "_ARTINT_" + horodatage + ".txt";
                     nomfichiercomplet = cheminaccesTexte + nomfichierTexte;
                     // The name ends in the call's own second, so two calls for the same CodCliEdt
                     // within one second build the same name. The File.Exists test below rejects

@@ -9,12 +9,12 @@ namespace ParserIO.Console
         static void Main(string[] args)
         {
             // Fixed sample input, parsed once per run.
-            string currencySymbol = "+M150AR1588RT2E";
+            string code = "+M150AR1588RT2E";
 
             Core.Functions fnc = new Core.Functions();
             InformationSet information = new InformationSet();
             // The InformationSet created above is replaced here by the result, printed one value a line.
-            information = fnc.GetFullInformationSet(currencySymbol);
+            information = fnc.GetFullInformationSet(code);
             foreach (var p in typeof(InformationSet).GetProperties())
                 System.Console.WriteLine(p.Name + ": " + p.GetValue(information));
         }

@@ -113,11 +113,11 @@ namespace ValdeDex
             if (length == 13)
             {
                 int sum = 0;
-                char[] codaArr = code.ToCharArray();
+                char[] codeArr = code.ToCharArray();
                 bool numeralsOnly = true;
                 for (int i = 0; i <= 11; i++)
                 {
-                    char digit = codaArr[i];
+                    char digit = codeArr[i];
                     int n;
                     if (int.TryParse(digit.ToString(), out n))
                     {
@@ -140,7 +140,7 @@ namespace ValdeDex
                 {
                     int checkKey = (10 - sum % 10) % 10;
                     int n;
-                    char keyDigit = codaArr[12];
+                    char keyDigit = codeArr[12];
                     if (int.TryParse(keyDigit.ToString(), out n))
                     {
                         rtn = checkKey == n;
@@ -161,11 +161,11 @@ namespace ValdeDex
             bool rtn = false;
             int length = code.Length;
             int sum = 0;
-            char[] codaArr = code.ToCharArray();
+            char[] codeArr = code.ToCharArray();
             int n = -1;
             for (int i = 2; i <= 14; i++)
             {
-                char digit = codaArr[i];
+                char digit = codeArr[i];
                 if (int.TryParse(digit.ToString(), out n))
                 {
                     if (i % 2 == 0)
@@ -181,7 +181,7 @@ namespace ValdeDex
 
             int checkKey = (10 - sum % 10) % 10;
             int keyDigit;
-            char keyDigit1 = codaArr[15];
+            char keyDigit1 = codeArr[15];
             if (int.TryParse(keyDigit1.ToString(), out keyDigit))
             {
                 rtn = checkKey == keyDigit;
@@ -488,11 +488,11 @@ namespace ValdeDex
             string str = DateBrute(code, type, variante);
             if (!string.IsNullOrEmpty(str))
             {
-                int @t = GetDateType(type, variante, code);
+                int t = GetDateType(type, variante, code);
                 // A GS1 raw date that reads as a year from 2013 to 2019 followed by a month from
                 // 01 to 12 is treated as YYYYMM and rewritten as YYMM00, so the day-00 rule gives
                 // the month's end. Example: "201905" becomes "190500", which gives "20190531".
-                if (@t == 3 && str.StartsWith("20") && (str.StartsWith("2013") | str.StartsWith("2014") | str.StartsWith("2015") | str.StartsWith("2016") | str.StartsWith("2017") | str.StartsWith("2018") | str.StartsWith("2019")) && (str.EndsWith("01") | str.EndsWith("02") | str.EndsWith("03") | str.EndsWith("04") | str.EndsWith("05") | str.EndsWith("06") | str.EndsWith("07") | str.EndsWith("08") | str.EndsWith("09") | str.EndsWith("10") | str.EndsWith("11") | str.EndsWith("12")))
+                if (t == 3 && str.StartsWith("20") && (str.StartsWith("2013") | str.StartsWith("2014") | str.StartsWith("2015") | str.StartsWith("2016") | str.StartsWith("2017") | str.StartsWith("2018") | str.StartsWith("2019")) && (str.EndsWith("01") | str.EndsWith("02") | str.EndsWith("03") | str.EndsWith("04") | str.EndsWith("05") | str.EndsWith("06") | str.EndsWith("07") | str.EndsWith("08") | str.EndsWith("09") | str.EndsWith("10") | str.EndsWith("11") | str.EndsWith("12")))
                 {
                     str = str.Substring(2) + "00";
                 }
