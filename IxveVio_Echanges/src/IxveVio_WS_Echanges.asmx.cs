@@ -308,7 +308,7 @@ namespace IxveVio_Echanges
                             // Needs exactly 14 digits: year on 4, then month, day, 24-hour hour,
                             // minutes and seconds on 2 each. The parsed value is discarded; only
                             // the exception matters.
-                            DateTime datetime = DateTime.ParseExact(TimeStampEdt, "yyyyMMddHHmmss", culture);
+                            DateTime.ParseExact(TimeStampEdt, "yyyyMMddHHmmss", culture);
                         }
                         catch (Exception e)
                         {
@@ -322,7 +322,7 @@ namespace IxveVio_Echanges
                     {
                         try
                         {
-                            DateTime datetime = DateTime.ParseExact(TimeStampCIO, "yyyyMMddHHmmss", culture);
+                            DateTime.ParseExact(TimeStampCIO, "yyyyMMddHHmmss", culture);
                         }
                         catch (Exception e)
                         {
@@ -337,7 +337,7 @@ namespace IxveVio_Echanges
                         try
                         {
                             // Needs exactly 8 digits: year on 4, month on 2, day on 2.
-                            DateTime datetime = DateTime.ParseExact(DateDerCde1, "yyyyMMdd", culture);
+                            DateTime.ParseExact(DateDerCde1, "yyyyMMdd", culture);
                         }
                         catch (Exception e)
                         {
@@ -351,7 +351,7 @@ namespace IxveVio_Echanges
                     {
                         try
                         {
-                            DateTime datetime = DateTime.ParseExact(DateFinMar1, "yyyyMMdd", culture);
+                            DateTime.ParseExact(DateFinMar1, "yyyyMMdd", culture);
                         }
                         catch (Exception e)
                         {
@@ -365,7 +365,7 @@ namespace IxveVio_Echanges
                     {
                         try
                         {
-                            DateTime datetime = DateTime.ParseExact(DateDerCde2, "yyyyMMdd", culture);
+                            DateTime.ParseExact(DateDerCde2, "yyyyMMdd", culture);
                         }
                         catch (Exception e)
                         {
@@ -379,7 +379,7 @@ namespace IxveVio_Echanges
                     {
                         try
                         {
-                            DateTime datetime = DateTime.ParseExact(DateFinMar2, "yyyyMMdd", culture);
+                            DateTime.ParseExact(DateFinMar2, "yyyyMMdd", culture);
                         }
                         catch (Exception e)
                         {

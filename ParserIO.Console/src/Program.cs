@@ -12,9 +12,8 @@ namespace ParserIO.Console
             string code = "+M150AR1588RT2E";
 
             Core.Functions fnc = new Core.Functions();
-            InformationSet information = new InformationSet();
-            // The InformationSet created above is replaced here by the result, printed one value a line.
-            information = fnc.GetFullInformationSet(code);
+            // The result is printed one value a line.
+            InformationSet information = fnc.GetFullInformationSet(code);
             foreach (var p in typeof(InformationSet).GetProperties())
                 System.Console.WriteLine(p.Name + ": " + p.GetValue(information));
         }

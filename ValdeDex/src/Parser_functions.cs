@@ -159,7 +159,6 @@ namespace ValdeDex
         private static bool CheckGS1Key(string code)
         {
             bool rtn = false;
-            int length = code.Length;
             int sum = 0;
             char[] codeArr = code.ToCharArray();
             int n = -1;
